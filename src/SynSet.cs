@@ -1,0 +1,91 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Core class of WordNet object representing synset being the basic structure in WordNet database.
+/// </summary>
+[Serializable]
+public class SynSet
+{
+    public int offset;
+    public string pos;
+    public string[] word;
+    public Pointer[] pointer;
+    public Frame[] frame;
+    public string gloss;
+    public Example[] example;
+
+    public POS PartOfSpeech { get; private set; }
+
+    /// <summary>
+    /// Any target other than -1 is used directly as an index into the target synset's word array.
+    /// </summary>
+    public void PrintRelations(Pointer pointer1)
+    {
+        if (pointer1.target != -1)
+        {
+            Debug.Log(pointer1.SynSetRelation + " : " + pointer1.TargetSynSet.word[pointer1.target]);
+        }
+        else if (pointer1.target == -1 && pointer1.TargetSynSet.word.Length == 1)
+        {
+            Debug.Log(pointer1.SynSetRelation + " : " + pointer1.TargetSynSet.word[0]);
+        }
+        else
+        {
+            Debug.Log(pointer1.SynSetRelation + " : {");
+            foreach (var word in pointer1.TargetSynSet.word)
+            {
+                Debug.Log(word);
+            }
+            Debug.Log("}");
+        }
+    }
+
+    /// <summary>
+    /// Returns the first hypernym or instance hypernym in pointer order, or this synset itself when
+    /// it has none, so a climb up the hierarchy stops when the result equals the input.
+    /// </summary>
+    public SynSet Hypernym()
+    {
+        foreach (Pointer instance in pointer)
+        {
+            if (instance.SynSetRelation == SynsetRelation.Hypernym ||
+                instance.SynSetRelation == SynsetRelation.InstanceHypernym)
+            {
+                return instance.TargetSynSet;
+            }
+        }
+
+        return this;
+    }
+
+    public void Initialize(WordNet wordNet)
+    {
+        // PartOfSpeech must be set before the pointers initialise, because each pointer reads it
+        // to pick its relation.
+        PartOfSpeech = GetPos();
+        foreach (Pointer pointer1 in pointer)
+        {
+            pointer1.Initialize(this, wordNet);
+        }
+    }
+
+    private POS GetPos()
+    {
+        switch (pos)
+        {
+            case "n":
+                return POS.Noun;
+            case "v":
+                return POS.Verb;
+            case "a":
+            // Satellite adjectives are folded into Adjective.
+            case "s":
+                return POS.Adjective;
+            case "r":
+                return POS.Adverb;
+            default:
+                return POS.None;
+        }
+    }
+}
