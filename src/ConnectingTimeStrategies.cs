@@ -1,0 +1,6 @@
+/// <summary>
+/// Type of a design setting that no script reads yet.
+/// </summary>
+public enum ConnectingTimeStrategies
+{
+}
