@@ -393,11 +393,6 @@ public class EntityManager : MonoBehaviour
             }
         }
         
-        // Index 0 and 1 tell each end which side of the shared line it holds.
-        entityA.ConnectTo(entityB, line, 0, connectionStrength, leastCommonSynSet, connectionSynSetA);
-        entityB.ConnectTo(entityA, line, 1, connectionStrength, leastCommonSynSet, connectionSynSetB);
-
-
         if (!entityA.InATribe && !entityB.InATribe)
         {
             entityA.UpdateText(connectionSynSetA);
@@ -490,6 +485,11 @@ public class EntityManager : MonoBehaviour
                 }
             }
         }
+
+        // Recorded after the tribe checks, so that each end's tie there is its strongest before
+        // this link. Index 0 and 1 tell each end which side of the shared line it holds.
+        entityA.ConnectTo(entityB, line, 0, connectionStrength, leastCommonSynSet, connectionSynSetA);
+        entityB.ConnectTo(entityA, line, 1, connectionStrength, leastCommonSynSet, connectionSynSetB);
     }
 
     /// <summary>

@@ -62,8 +62,8 @@ public class PaintTexture : MonoBehaviour
     public void PaintCircle(Vector3 worldCenter, int pixelRadius, Color color)
     {
         // The radius is in screen pixels, so the disk keeps its pixel size whatever the camera
-        // zoom.
-        Vector3 screenPoint = _camera.WorldToScreenPoint(worldCenter);
+        // zoom. The point is flattened, as its z is the distance from the camera.
+        Vector3 screenPoint = (Vector2)_camera.WorldToScreenPoint(worldCenter);
         int yMin = (int) screenPoint.y - pixelRadius;
         int yMax = (int) screenPoint.y + pixelRadius;
         int xMin = (int) screenPoint.x - pixelRadius;
@@ -128,7 +128,7 @@ public class PaintTexture : MonoBehaviour
         // Density falls off in rings of 0.2 r: full density inside 0.2 r, then 0.8, 0.6, 0.4 times
         // it. Every rectangle pixel beyond 0.8 r, even outside the circle, uses 0.2 times it. With
         // density 0.5 the centre gets 0.5 and the edge 0.1.
-        Vector3 screenPoint = _camera.WorldToScreenPoint(worldCenter);
+        Vector3 screenPoint = (Vector2)_camera.WorldToScreenPoint(worldCenter);
         Vector2 screenPointBottomLeft = _camera.WorldToScreenPoint(BottomLeft);
         Vector2 screenPointTopRight = _camera.WorldToScreenPoint(TopRight);
 

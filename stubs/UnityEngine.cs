@@ -15,6 +15,8 @@ namespace UnityEngine
     {
         public virtual string name { get; set; }
 
+        public override string ToString() => name;
+
         /// <summary>
         /// Copies the original's GameObject tree with its components' values; references inside the
         /// tree point at the copies. Returns the copy of the original.

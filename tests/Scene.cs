@@ -63,6 +63,12 @@ public static class Scene
         return a.CurrentTribe;
     }
 
+    public static void Near(Vector3 expected, Vector3 actual)
+    {
+        Assert.Equal(expected.x, actual.x, 4);
+        Assert.Equal(expected.y, actual.y, 4);
+    }
+
     public static T Private<T>(object target, string field) => (T)target.GetType()
         .GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 }
