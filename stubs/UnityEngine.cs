@@ -26,7 +26,7 @@ namespace UnityEngine
             var root = original as GameObject ?? ((Component)(Object)original).gameObject;
             var copies = new Dictionary<Object, Object>();
             var copy = Copy(root, copies);
-            foreach (var component in copy.GetComponentsInChildren<Component>())
+            foreach (var component in copies.Values.OfType<Component>())
             {
                 RemapReferences(component, copies);
             }

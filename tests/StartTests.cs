@@ -15,6 +15,8 @@ public class StartTests
         Assert.Empty(Object.FindObjectsOfType<Preload>());
         Assert.Equal(200, Scene.Figures.Length);
         Assert.Equal(20, Scene.Active.Length);
+        Assert.All(Scene.Figures, x =>
+            Assert.Same(x.transform, Scene.Private<SpriteRenderer>(x, "_outerCircleSpriteRenderer").transform.parent));
         Assert.All(Scene.Figures.Where(x => !x.IsActive), x =>
             Assert.Equal(new Vector2(design.MaxXBound + 10f, design.MaxYBound + 10f), (Vector2)x.transform.position));
         Assert.All(Scene.Active, x => Assert.InRange(x.transform.position.x, design.MinXBound, design.MaxXBound));
@@ -36,7 +38,7 @@ public class StartTests
     }
 
     [Fact]
-    public void EveryFewSecondsSpawnsOneAtTheStartThenOneEachInterval()
+    public void EveryFewSecondsSpawnsOneAtTheStartThenOneEachFixedOrRandomInterval()
     {
         Scene.Open(configure: () =>
             Player.Design.EntityManagerDesignSettings.SpawningStrategy = SpawningStrategies.EveryFewSeconds);
@@ -44,6 +46,15 @@ public class StartTests
         Scene.Seconds(5f);
         Assert.Equal(23, Scene.Active.Length);
         Assert.Equal(23f / 200f, Object.FindObjectsOfType<AudioSource>().Single().volume, 5);
+
+        Scene.Open(configure: () =>
+        {
+            Player.Design.EntityManagerDesignSettings.SpawningStrategy = SpawningStrategies.EveryFewSeconds;
+            Player.Design.EntityManagerDesignSettings.RandomizeSpawnIntervals = true;
+            Player.Design.EntityManagerDesignSettings.MaxSpawnInterval = 1.5f;
+        });
+        Scene.Seconds(5f);
+        Assert.InRange(Scene.Active.Length, 24, 26);
     }
 
     [Fact]
