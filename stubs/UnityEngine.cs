@@ -235,7 +235,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; }
     }
 
     public enum KeyCode
@@ -354,10 +353,8 @@ namespace UnityEngine
         /// </summary>
         public static T Load<T>(string path) where T : Object
         {
-            var folder = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
-            var file = Directory.Exists(folder)
-                ? Directory.GetFiles(folder, Path.GetFileName(path) + ".*").FirstOrDefault()
-                : null;
+            var folder = Path.Combine(AppContext.BaseDirectory, "Resources");
+            var file = Directory.Exists(folder) ? Directory.GetFiles(folder, path + ".*").FirstOrDefault() : null;
             return file == null ? null : new TextAsset(File.ReadAllText(file)) as T;
         }
     }
@@ -422,7 +419,6 @@ namespace UnityEngine
 
         public static void Frame(float deltaTime)
         {
-            Time.deltaTime = deltaTime;
             if (_sceneToLoad is int index)
             {
                 _sceneToLoad = null;
