@@ -350,8 +350,8 @@ public class EntityManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Draws the link, records it on both ends, then decides tribe membership from which ends
-    /// already belong to a tribe and how strong this link is compared to their current tie.
+    /// Draws the link, decides tribe membership from which ends already belong to a tribe and how
+    /// strong this link is compared to their current tie, then records it on both ends.
     /// </summary>
     public void Connect(Entity entityA, Entity entityB, float connectionStrength, SynSet leastCommonSynSet, string connectionSynSetA, string connectionSynSetB)
     {
