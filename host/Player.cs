@@ -86,7 +86,6 @@ public static class Player
         context.ScriptableObjectInstallers.AddRange(new ScriptableObjectInstaller[]
             { General, Graphic, Design, Animation, Audio, Control });
         var camera = new GameObject("Main Camera").AddComponent<Camera>();
-        camera.orthographic = true;
         camera.orthographicSize = 5f;
         camera.transform.position = new Vector3(0f, 0f, -10f);
         var canvas = (RectTransform)new GameObject("Canvas", typeof(RectTransform)).transform;

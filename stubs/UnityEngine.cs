@@ -15,8 +15,6 @@ namespace UnityEngine
     {
         public virtual string name { get; set; }
 
-        public override string ToString() => name;
-
         /// <summary>
         /// Copies the original's GameObject tree with its components' values; references inside the
         /// tree point at the copies. Returns the copy of the original.
@@ -188,7 +186,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
 
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault();

@@ -1,5 +1,5 @@
-// Stand-in for Vectrosity's line renderer: a plain holder of what a line would draw (its points,
-// colour and width), for the host to report.
+// Stand-in for Vectrosity's line renderer: a plain holder of the points a line would draw, for the
+// host to report.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,13 +8,13 @@ namespace Vectrosity
     public class VectorLine
     {
         public List<Vector3> points3;
-        public Color color;
-        public float lineWidth = 1f;
 
         public static VectorLine SetLine(Color color, params Vector3[] points) =>
-            new VectorLine { color = color, points3 = new List<Vector3>(points) };
+            new VectorLine { points3 = new List<Vector3>(points) };
 
-        public void SetWidth(float width) => lineWidth = width;
+        public void SetWidth(float width)
+        {
+        }
 
         /// <summary>
         /// Renders the points in the plug-in; here they are already held.
