@@ -130,14 +130,15 @@ public class Entity : MonoBehaviour
 
    /// <summary>
    /// Clears the tribe colour and text, replaces every word and restarts the talk count, then
-   /// drifts to a random spot over 2 to 5 seconds. Connections and lines stay in place.
+   /// drifts to a random spot over 2 to 5 seconds. Connections stay, and their lines follow it.
    /// </summary>
    public void Reset()
    {
       LeaveTribe(true);
       CreateVocabulary();
       _timesTalked = 0;
-      transform.DOMove(_entityManager.RandomPointInScreen(), Random.Range(2f, 5f));
+      _isMoving = true;
+      transform.DOMove(_entityManager.RandomPointInScreen(), Random.Range(2f, 5f)).OnComplete(() => { UpdateLines(); _isMoving = false; });
    }
 
    public void Initialize(Vector2 position, Transform parent)
@@ -252,8 +253,7 @@ public class Entity : MonoBehaviour
    private void Update()
    {
       if (!IsActive) return;
-      // Line endpoints are refreshed only during a tribe move. Tween movement from Reset does not
-      // redraw them.
+      // Line endpoints are refreshed only while a move tween runs.
       if (_isMoving) UpdateLines();
       if (Time.time - _lastTalked >= _nextTalkIn)
          Talk();

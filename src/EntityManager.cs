@@ -149,9 +149,8 @@ public class EntityManager : MonoBehaviour
 
         for (var i = 0; i < _settings.StartWithEntities; i++)
         {
-            SpawnEntityFromPool(_possiblePosition.GetRandom());
-            // Stops early when StartWithEntities exceeds TotalEntities, since GetRandom on an
-            // empty pool would index out of range.
+            SpawnEntityFromPool();
+            // Stops early when StartWithEntities exceeds TotalEntities.
             if (_pooledEntities.Count <= 0) break;
         }
 
@@ -240,8 +239,8 @@ public class EntityManager : MonoBehaviour
                 tribesDead.Add(materialTribes[position]);
             }
 
-            // The same tribe can be drawn twice and be dissolved twice.
-            foreach (var tribe in tribesDead.ToList())
+            // The same tribe can be drawn twice, so each is dissolved once.
+            foreach (var tribe in tribesDead.Distinct().ToList())
             {
                 tribe.Disolve();
                 ClearTribe(tribe);
@@ -343,10 +342,9 @@ public class EntityManager : MonoBehaviour
                 
                 listener.OnOtherEntityTalked(entity, word);
             }
+
+            _makingConnections = false;
         }
-        
-        // Reset outside the if, so a nested call clears the flag before the outer loop ends.
-        _makingConnections = false;
     }
 
     /// <summary>
@@ -433,8 +431,10 @@ public class EntityManager : MonoBehaviour
                 }
                 else
                 {
+                    var oldTribe = entityA.CurrentTribe;
                     entityA.JoinTribe(baseTribe);
                     entityB.JoinTribe(baseTribe);
+                    ClearTribe(oldTribe);
                 }
             }
         }
@@ -453,8 +453,12 @@ public class EntityManager : MonoBehaviour
                 }
                 else
                 {
+                    var entityATribe = entityA.CurrentTribe;
+                    var entityBTribe = entityB.CurrentTribe;
                     entityA.JoinTribe(baseTribe);
                     entityB.JoinTribe(baseTribe);
+                    ClearTribe(entityATribe);
+                    ClearTribe(entityBTribe);
                 }
             }
             else if (entityA.TribeConnectionStrength < connectionStrength)

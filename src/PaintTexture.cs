@@ -77,7 +77,7 @@ public class PaintTexture : MonoBehaviour
 
         if (yMax > _texture.height)
         {
-            yMax = _texture.height - 1;
+            yMax = _texture.height;
         }
 
         if (xMin < 0)
@@ -87,7 +87,7 @@ public class PaintTexture : MonoBehaviour
         
         if (xMax > _texture.width)
         {
-            xMax = _texture.width - 1;
+            xMax = _texture.width;
         }
 
         for (int y = yMin; y < yMax; y++)
@@ -132,10 +132,10 @@ public class PaintTexture : MonoBehaviour
         Vector2 screenPointBottomLeft = _camera.WorldToScreenPoint(BottomLeft);
         Vector2 screenPointTopRight = _camera.WorldToScreenPoint(TopRight);
 
-        int yMin = (int)(screenPointBottomLeft.y);
-        int yMax = (int)(screenPointTopRight.y);
-        int xMin = (int)(screenPointBottomLeft.x);
-        int xMax = (int)(screenPointTopRight.x);
+        int yMin = Mathf.Clamp((int)(screenPointBottomLeft.y), 0, _texture.height);
+        int yMax = Mathf.Clamp((int)(screenPointTopRight.y), 0, _texture.height);
+        int xMin = Mathf.Clamp((int)(screenPointBottomLeft.x), 0, _texture.width);
+        int xMax = Mathf.Clamp((int)(screenPointTopRight.x), 0, _texture.width);
 
         // If TopRight projects left of or below BottomLeft, the loops run zero times and nothing
         // is painted.
@@ -191,10 +191,10 @@ public class PaintTexture : MonoBehaviour
         Vector2 screenPointBottomLeft = _camera.WorldToScreenPoint(BottomLeft);
         Vector2 screenPointTopRight = _camera.WorldToScreenPoint(TopRight);
 
-        int yMin = (int) (screenPointBottomLeft.y);
-        int yMax = (int) (screenPointTopRight.y);
-        int xMin = (int) (screenPointBottomLeft.x);
-        int xMax = (int) (screenPointTopRight.x);
+        int yMin = Mathf.Clamp((int) (screenPointBottomLeft.y), 0, _texture.height);
+        int yMax = Mathf.Clamp((int) (screenPointTopRight.y), 0, _texture.height);
+        int xMin = Mathf.Clamp((int) (screenPointBottomLeft.x), 0, _texture.width);
+        int xMax = Mathf.Clamp((int) (screenPointTopRight.x), 0, _texture.width);
 
         for (int y = yMin; y < yMax; y++)
         {

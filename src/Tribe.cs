@@ -85,7 +85,7 @@ public class Tribe
             {
                 _emblem = UnityEngine.Object.Instantiate(settings.EmblemPrefab);
                 _emblem.sprite = sprite;
-                _emblem.transform.position = tribeCenter;
+                _emblem.transform.position = TribeCenter;
                 _emblem.sortingOrder = 100;
                 break;
             }
@@ -244,7 +244,7 @@ public class Tribe
         }
         if (LowerBounds.x < _entityManagerDesignSettings.MinXBound)
         {
-            TribeRadius += new Vector2(_entityManagerDesignSettings.MinXBound - LowerBounds.x, 0);
+            TribeRadius -= new Vector2(_entityManagerDesignSettings.MinXBound - LowerBounds.x, 0);
         }
         if (UpperBounds.y > _entityManagerDesignSettings.MaxYBound)
         {
@@ -252,7 +252,7 @@ public class Tribe
         }
         if (LowerBounds.y < _entityManagerDesignSettings.MinYBound)
         {
-            TribeRadius += new Vector2(0, _entityManagerDesignSettings.MinYBound - LowerBounds.y);
+            TribeRadius -= new Vector2(0, _entityManagerDesignSettings.MinYBound - LowerBounds.y);
         }
 
         // Clamping may move the centre. Members are tweened by the same offset over 0.5 s, so they

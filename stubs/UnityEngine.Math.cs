@@ -85,6 +85,8 @@ namespace UnityEngine
     public static class Mathf
     {
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+
+        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
     }
 
     public static class Random

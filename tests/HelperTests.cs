@@ -32,6 +32,11 @@ public class HelperTests
         var pixels = red();
         Assert.Equal(72 * 72, pixels.Count);
         Assert.Equal((284, 144, 355, 215), (pixels.Min(x => x.X), pixels.Min(x => x.Y), pixels.Max(x => x.X), pixels.Max(x => x.Y)));
+
+        // A rectangle across the left edge paints up to it, not onto the right side.
+        painter.RandomPaint(-10f, -8f, -1f, 1f, Red, 1f);
+        Assert.Contains((0, 180), red());
+        Assert.DoesNotContain(red(), x => x.X > 600);
     }
 
     [Fact]
@@ -59,6 +64,9 @@ public class HelperTests
             .Where(p => Math.Pow(p.x - 320, 2) + Math.Pow(p.y - 180, 2) < 64), p => Assert.Contains(p, pixels));
         Assert.All(pixels, x => Assert.True(x.X >= 284 && x.X < 356 && x.Y >= 144 && x.Y < 216));
         Assert.InRange(pixels.Count, 72 * 72 / 5, 72 * 72 - 1);
+
+        painter.RandomCirclePaint(new Vector3(-10f, -1f), new Vector3(-8f, 1f), new Vector3(-9f, 0f), 40, Red, 1f);
+        Assert.DoesNotContain(red(), x => x.X > 600);
     }
 
     [Fact]

@@ -67,6 +67,13 @@ public class TribeTests
         // The old tribe, left with one member, releases it and gives back its colour.
         Assert.Null(f[1].CurrentTribe);
         Assert.Contains(old.TribeColor, Colours(manager));
+
+        // So it does when the member moves to a tribe that already has this link's core.
+        var left = Scene.Pair(manager, f[4], f[5], "carnivore");
+        Scene.Pair(manager, f[4], f[6], "city", 0.95f);
+        Assert.Same(tribe, f[6].CurrentTribe);
+        Assert.Null(f[5].CurrentTribe);
+        Assert.Contains(left.TribeColor, Colours(manager));
     }
 
     [Fact]
@@ -93,6 +100,14 @@ public class TribeTests
         Assert.Contains(weak.TribeColor, Colours(manager));
         Assert.Contains(weak.TribeCenter, anchors);
         Assert.DoesNotContain(weak.SynSetText, Object.FindObjectsOfType<TextMeshProUGUI>());
+
+        // Two members that both move to a tribe of this link's core leave no one behind.
+        Scene.Pair(manager, f[8], f[9], "tool");
+        Scene.Pair(manager, f[10], f[11], "plant");
+        Scene.Pair(manager, f[8], f[10], "city", 0.95f);
+        Assert.Same(both, f[10].CurrentTribe);
+        Assert.Null(f[9].CurrentTribe);
+        Assert.Null(f[11].CurrentTribe);
     }
 
     private static Tribe NewTribe(EntityManager manager, Vector2 center, string word) => new Tribe(Color.white, center,
@@ -104,7 +119,8 @@ public class TribeTests
     {
         var manager = Scene.Open();
         Scene.Near(new Vector2(7f, 3.1f), NewTribe(manager, new Vector2(8.4f, 4.5f), "dog").TribeCenter);
-        Scene.Near(new Vector2(-7f, -3.1f), NewTribe(manager, new Vector2(-8.4f, -4.5f), "dog").TribeCenter);
+        var corner = NewTribe(manager, new Vector2(-8.4f, -4.5f), "dog");
+        Scene.Near(new Vector2(-7f, -3.1f), corner.TribeCenter);
 
         var tribe = NewTribe(manager, new Vector2(0f, 0f), "dog");
         tribe.Join(Scene.Active[0]);
@@ -116,6 +132,10 @@ public class TribeTests
         Scene.Near(before + new Vector3(7f, -1f), Scene.Active[0].transform.position);
 
         for (var i = 0; i < 200; i++) Assert.True(tribe.IsInTerritory(tribe.GetPositionInTerritory()));
+
+        // Grown against the left and bottom bounds, the radius shrinks there as at the right and top.
+        foreach (var figure in Scene.Figures.Skip(100).Take(10)) corner.Join(figure);
+        Scene.Near(new Vector2(1f, 1f), corner.TribeRadius);
     }
 
     [Fact]
