@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Class defines relations between synsets which are represented as semantic and lexical relations and javelin symbols.
+/// Class defines relations between synsets which are represented as semantic and lexical relations and pointer symbols.
 /// </summary>
 [Serializable]
 public class Pointer

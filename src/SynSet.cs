@@ -20,20 +20,20 @@ public class SynSet
     /// <summary>
     /// Any target other than -1 is used directly as an index into the target synset's word array.
     /// </summary>
-    public void PrintRelations(Pointer pointer1)
+    public void PrintRelations(Pointer synSetPointer)
     {
-        if (pointer1.target != -1)
+        if (synSetPointer.target != -1)
         {
-            Debug.Log(pointer1.SynSetRelation + " : " + pointer1.TargetSynSet.word[pointer1.target]);
+            Debug.Log(synSetPointer.SynSetRelation + " : " + synSetPointer.TargetSynSet.word[synSetPointer.target]);
         }
-        else if (pointer1.target == -1 && pointer1.TargetSynSet.word.Length == 1)
+        else if (synSetPointer.target == -1 && synSetPointer.TargetSynSet.word.Length == 1)
         {
-            Debug.Log(pointer1.SynSetRelation + " : " + pointer1.TargetSynSet.word[0]);
+            Debug.Log(synSetPointer.SynSetRelation + " : " + synSetPointer.TargetSynSet.word[0]);
         }
         else
         {
-            Debug.Log(pointer1.SynSetRelation + " : {");
-            foreach (var word in pointer1.TargetSynSet.word)
+            Debug.Log(synSetPointer.SynSetRelation + " : {");
+            foreach (var word in synSetPointer.TargetSynSet.word)
             {
                 Debug.Log(word);
             }
@@ -47,12 +47,12 @@ public class SynSet
     /// </summary>
     public SynSet Hypernym()
     {
-        foreach (Pointer instance in pointer)
+        foreach (Pointer synSetPointer in pointer)
         {
-            if (instance.SynSetRelation == SynsetRelation.Hypernym ||
-                instance.SynSetRelation == SynsetRelation.InstanceHypernym)
+            if (synSetPointer.SynSetRelation == SynsetRelation.Hypernym ||
+                synSetPointer.SynSetRelation == SynsetRelation.InstanceHypernym)
             {
-                return instance.TargetSynSet;
+                return synSetPointer.TargetSynSet;
             }
         }
 
@@ -64,9 +64,9 @@ public class SynSet
         // PartOfSpeech must be set before the pointers initialise, because each pointer reads it
         // to pick its relation.
         PartOfSpeech = GetPos();
-        foreach (Pointer pointer1 in pointer)
+        foreach (Pointer synSetPointer in pointer)
         {
-            pointer1.Initialize(this, wordNet);
+            synSetPointer.Initialize(this, wordNet);
         }
     }
 

@@ -21,7 +21,7 @@ public class WordNet
     {
         foreach (var element in synset)
         {
-            synset[element.Key].Initialize(this);
+            element.Value.Initialize(this);
         }
     }
 }
