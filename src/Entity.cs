@@ -99,7 +99,7 @@ public class Entity : MonoBehaviour
    /// Mean world position of the connected entities. Dividing by a zero count gives NaN when there
    /// are no connections.
    /// </summary>
-   public Vector2 ConnectionCenter => ConnectedTo.Keys.Aggregate(Vector3.zero, (current, connection) => current + connection.transform.position) / ConnectedTo.Count;
+   public Vector2 ConnectionCenter => ConnectedTo.Keys.Aggregate(Vector3.zero, (current, entity) => current + entity.transform.position) / ConnectedTo.Count;
 
    public Tribe CurrentTribe { get; private set; }
 
@@ -109,7 +109,7 @@ public class Entity : MonoBehaviour
    /// Sums the colours of the connected entities, starting from black, then divides by the count.
    /// With no connections this also divides by zero.
    /// </summary>
-   public Color AverageColor => ConnectedTo.Keys.Aggregate(Color.black, (current, connection) => current + connection.CurrentColor) / ConnectedTo.Count;
+   public Color AverageColor => ConnectedTo.Keys.Aggregate(Color.black, (current, entity) => current + entity.CurrentColor) / ConnectedTo.Count;
 
    /// <summary>
    /// Copies the keys into a list on every call; ConnectedTo.ContainsKey gives the same answer.
@@ -307,11 +307,11 @@ public class Entity : MonoBehaviour
       }
    }
 
-   public void ConnectTo(Entity entity, VectorLine connectionLine, int pointIndexInLine, float connectionStrength, SynSet leastCommonSynSet, string connectionSynset)
+   public void ConnectTo(Entity entity, VectorLine connectionLine, int pointIndexInLine, float connectionStrength, SynSet leastCommonSynSet, string connectionWord)
    {
       // Dictionary.Add throws if this entity is already connected, so callers must check
       // IsConnectedTo first.
-      ConnectedTo.Add(entity, new Connection(connectionLine, pointIndexInLine, connectionStrength, leastCommonSynSet, connectionSynset));
+      ConnectedTo.Add(entity, new Connection(connectionLine, pointIndexInLine, connectionStrength, leastCommonSynSet, connectionWord));
       // Grows in steps with the connection count: 2 to 4 gives 1.3x, up to 9 gives 1.5x, up to 49
       // gives 1.8x, up to 99 gives 2x and up to 999 gives 3x. The first connection already falls
       // into the 1.5x branch, and 1000 or more changes nothing.

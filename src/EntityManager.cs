@@ -168,9 +168,9 @@ public class EntityManager : MonoBehaviour
     public void Update()
     {
         // Ranks tribes by strength; only the top six get labels, lines and frames.
-        var materialTribes = _tribes.OrderByDescending(x => x.TribeStrength).ToList();
+        var rankedTribes = _tribes.OrderByDescending(x => x.TribeStrength).ToList();
         var counter = 0;
-        foreach (var tribe in materialTribes)
+        foreach (var tribe in rankedTribes)
         {
             if (counter < 6)
             {
@@ -203,30 +203,30 @@ public class EntityManager : MonoBehaviour
         /*
          * Tribe Death
          */
-        if (materialTribes.Count >= 10 && Time.time - _tribeDeathCounter > 45f)
+        if (rankedTribes.Count >= 10 && Time.time - _tribeDeathCounter > 45f)
         {
-            List<int> kek = new List<int>();
-            int a = 0;
+            List<int> cumulativeWeights = new List<int>();
+            int totalWeight = 0;
             // Cumulative weights 1, 3, 6, 10...; tribe at rank x owns x+1 slots, so weaker (later)
             // tribes are more likely to be picked.
-            for (int x = 0; x < materialTribes.Count; x++)
+            for (int x = 0; x < rankedTribes.Count; x++)
             {
-                a += x+1;
-                kek.Add(a);
+                totalWeight += x+1;
+                cumulativeWeights.Add(totalWeight);
             }
 
             // About 5% of tribes die per cull, rounded up, so at least one with ten or more
             // tribes.
-            var totalTribes = Mathf.CeilToInt(_tribes.Count * 0.05f);
+            var tribesToKill = Mathf.CeilToInt(_tribes.Count * 0.05f);
 
             List<Tribe> tribesDead = new List<Tribe>();
-            for (int i = 0; i < totalTribes; i++)
+            for (int i = 0; i < tribesToKill; i++)
             {
-                // The upper limit is exclusive, so the draw lies in 0..a-1 and always maps to an
-                // existing index.
-                int killLevel = Random.Range(0, a);
+                // The upper limit is exclusive, so the draw lies in 0..totalWeight-1 and always maps
+                // to an existing index.
+                int killLevel = Random.Range(0, totalWeight);
 
-                var position = System.Array.BinarySearch(kek.ToArray(), killLevel);
+                var position = cumulativeWeights.BinarySearch(killLevel);
                 //Take the complement of the bitwise negation if item not found
                 if (position < 0)
                 {
@@ -236,15 +236,15 @@ public class EntityManager : MonoBehaviour
                 }
 
                 
-                tribesDead.Add(materialTribes[position]);
+                tribesDead.Add(rankedTribes[position]);
             }
 
             // The same tribe can be drawn twice, so each is dissolved once.
             foreach (var tribe in tribesDead.Distinct().ToList())
             {
-                tribe.Disolve();
+                tribe.Dissolve();
                 ClearTribe(tribe);
-                materialTribes.Remove(tribe);
+                rankedTribes.Remove(tribe);
             }
 
             _tribeDeathCounter = Time.time;
@@ -253,13 +253,13 @@ public class EntityManager : MonoBehaviour
         
         // After culling, only the six strongest remain for framing; reversing draws the strongest
         // last so its rectangle lies on top.
-        materialTribes = materialTribes.Take(6).ToList();
+        rankedTribes = rankedTribes.Take(6).ToList();
 
-        materialTribes.Reverse();
+        rankedTribes.Reverse();
 
-        foreach (var materialTribe in materialTribes)
+        foreach (var tribe in rankedTribes)
         {
-            materialTribe.DrawRectangle();
+            tribe.DrawRectangle();
         }
 
         switch (_designSettings.SpawningStrategy)
@@ -272,7 +272,7 @@ public class EntityManager : MonoBehaviour
                 {
                     if (_designSettings.SpawnOnMousePosition)
                     {
-                        SpawnEntityFromPool((Vector2)_mainCamera.ScreenToWorldPoint(Input.mousePosition));
+                        SpawnEntityFromPool(_mainCamera.ScreenToWorldPoint(Input.mousePosition));
                     }
                     else
                     {
@@ -351,7 +351,7 @@ public class EntityManager : MonoBehaviour
     /// Draws the link, decides tribe membership from which ends already belong to a tribe and how
     /// strong this link is compared to their current tie, then records it on both ends.
     /// </summary>
-    public void Connect(Entity entityA, Entity entityB, float connectionStrength, SynSet leastCommonSynSet, string connectionSynSetA, string connectionSynSetB)
+    public void Connect(Entity entityA, Entity entityB, float connectionStrength, SynSet leastCommonSynSet, string connectionWordA, string connectionWordB)
     {
         if (entityA == entityB) return;
         if (entityA.IsConnectedTo(entityB)) return;
@@ -393,8 +393,8 @@ public class EntityManager : MonoBehaviour
         
         if (!entityA.InATribe && !entityB.InATribe)
         {
-            entityA.UpdateText(connectionSynSetA);
-            entityB.UpdateText(connectionSynSetB);
+            entityA.UpdateText(connectionWordA);
+            entityB.UpdateText(connectionWordB);
             
             if (baseTribe == null)
             {
@@ -412,7 +412,7 @@ public class EntityManager : MonoBehaviour
             // tribe's core meaning.
             if (WordNetBehaviour.IsHyponymOf(leastCommonSynSet, entityB.CurrentTribe.CoreSynSet))
             {
-                entityA.UpdateText(connectionSynSetA);
+                entityA.UpdateText(connectionWordA);
                 entityA.JoinTribe(entityB.CurrentTribe);
             }
         }
@@ -422,8 +422,8 @@ public class EntityManager : MonoBehaviour
             // its current tie.
             if (entityA.TribeConnectionStrength < connectionStrength)
             {
-                entityA.UpdateText(connectionSynSetA);
-                entityB.UpdateText(connectionSynSetB);
+                entityA.UpdateText(connectionWordA);
+                entityB.UpdateText(connectionWordB);
                 
                 if (baseTribe == null)
                 {
@@ -444,8 +444,8 @@ public class EntityManager : MonoBehaviour
             // weaker-tied one may switch, and only under the other's core meaning.
             if (entityA.TribeConnectionStrength < connectionStrength && entityB.TribeConnectionStrength < connectionStrength)
             {
-                entityA.UpdateText(connectionSynSetA);
-                entityB.UpdateText(connectionSynSetB);
+                entityA.UpdateText(connectionWordA);
+                entityB.UpdateText(connectionWordB);
                 
                 if (baseTribe == null)
                 {
@@ -472,7 +472,7 @@ public class EntityManager : MonoBehaviour
                     // Runs after the move so the emptied or single-member tribe is dissolved.
                     ClearTribe(oldTribe);
                     
-                    entityA.UpdateText(connectionSynSetA);
+                    entityA.UpdateText(connectionWordA);
                 }
             }
             else if (entityB.TribeConnectionStrength < connectionStrength)
@@ -485,15 +485,15 @@ public class EntityManager : MonoBehaviour
                     
                     ClearTribe(oldTribe);
 
-                    entityB.UpdateText(connectionSynSetB);
+                    entityB.UpdateText(connectionWordB);
                 }
             }
         }
 
         // Recorded after the tribe checks, so that each end's tie there is its strongest before
         // this link. Index 0 and 1 tell each end which side of the shared line it holds.
-        entityA.ConnectTo(entityB, line, 0, connectionStrength, leastCommonSynSet, connectionSynSetA);
-        entityB.ConnectTo(entityA, line, 1, connectionStrength, leastCommonSynSet, connectionSynSetB);
+        entityA.ConnectTo(entityB, line, 0, connectionStrength, leastCommonSynSet, connectionWordA);
+        entityB.ConnectTo(entityA, line, 1, connectionStrength, leastCommonSynSet, connectionWordB);
     }
 
     /// <summary>

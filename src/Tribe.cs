@@ -203,10 +203,8 @@ public class Tribe
     {
         // Positions are drawn from the radius box, inside the 0.5 margin, so they always satisfy
         // IsInTerritory.
-        Vector2 result = new Vector2(TribeCenter.x + Random.Range(-TribeRadius.x, TribeRadius.x),
+        return new Vector2(TribeCenter.x + Random.Range(-TribeRadius.x, TribeRadius.x),
             TribeCenter.y + Random.Range(-TribeRadius.y, TribeRadius.y));
-
-        return result;
     }
 
     public void Join(Entity entity)
@@ -291,7 +289,7 @@ public class Tribe
         TribeEntities.Remove(entity);
     }
 
-    public void Disolve()
+    public void Dissolve()
     {
         // Iterates over a copy, so the loop stays valid if Reset changes TribeEntities.
         foreach (var element in TribeEntities.ToList())
@@ -341,7 +339,7 @@ public class Tribe
 
     /// <summary>
     /// Releases the lines, the label object and the emblem. Members are left as they are, unlike
-    /// Disolve, which resets them first.
+    /// Dissolve, which resets them first.
     /// </summary>
     public void Destroy()
     {
